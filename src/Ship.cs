@@ -180,7 +180,7 @@ public class Ship : MonoBehaviour
 			return;
 		ProcessInput ();
 
-		constantForce.relativeForce = new Vector3 (0f, 0f, trustAmount);
+		constantForce.relativeForce = new Vector3 (0f, 0f, trustAmount - invTrustAmount);
 
 		Vector3 track = this.track.trackBB.GetTrackPosition (this.rigidbody.position);
 		

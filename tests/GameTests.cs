@@ -136,6 +136,19 @@ public class GameTests
 	}
 
 	[Fact]
+	public void ReverseThrustDrivesPlayerOneBackward ()
+	{
+		StartLevel ();
+		Ship one = ShipNo (1);
+		Player.Step ("G01_T=-1 60");
+		float speed = one.rigidbody.velocity.z;
+		Player.Step ("60");
+		Assert.InRange (one.GetComponent<ConstantForce> ().relativeForce.z, -one.inverseTrustMaximum, -0.95f * one.inverseTrustMaximum);
+		Assert.True (one.rigidbody.velocity.z < speed - 5f);
+		Assert.True (one.transform.position.z < 15f);
+	}
+
+	[Fact]
 	public void SteeringGrowsWithSpeedAndRollsTheCamera ()
 	{
 		StartLevel ();
