@@ -54,7 +54,7 @@ public class RenderPostProcess_Fade : MonoBehaviour
 		// fresh start time.
 		if (fading) {
 			alpha = startFadeAlpha;
-			FadeIn();
+			fadeStartTime = Time.time;
 		}
 	}
 

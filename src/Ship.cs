@@ -132,7 +132,7 @@ public class Ship : MonoBehaviour
 		
 		Vector3 axis = Vector3.Cross (this.transform.up, defaultNormal);
 		// Tilts the body so its up matches the track normal under the start position.
-		rigidbody.rotation = Quaternion.FromToRotation (transform.up, defaultNormal);
+		rigidbody.rotation = Quaternion.FromToRotation (transform.up, defaultNormal) * rigidbody.rotation;
 		
 		Level.Log (axis.ToString ("n3"));
 		

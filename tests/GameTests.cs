@@ -95,15 +95,19 @@ public class GameTests
 	{
 		Player.Start ();
 		Player.Step ("L");
+		// Ship 3 starts heading +x; the tilt to the track normal keeps that heading.
+		ShipNo (3).rigidbody.rotation = Quaternion.FromToRotation (new Vector3 (0f, 0f, 1f), new Vector3 (1f, 0f, 0f));
 		Player.Step ("1");
-		Ship one = ShipNo (1), two = ShipNo (2);
+		Ship one = ShipNo (1), two = ShipNo (2), three = ShipNo (3);
+		Assert.Equal (1f, (three.rigidbody.rotation * new Vector3 (0f, 0f, 1f)).x, 4);
+		Assert.Equal (three.track.trackBB.trackNormal.z, three.transform.up.z, 4);
 		// The start (5, 0, 20) is over track height 4.
 		Assert.Equal (new Vector3 (5f, 4f + one.trackYAdjust, 20f), one.transform.position);
 		Assert.Equal (960, one.shipCamera.targetTexture.width);
 		Assert.Equal (1080, two.shipCamera.targetTexture.height);
 		Assert.Equal (0.05f, one.renderPostProcess.targetPlane.transform.position.x, 5);
 		Assert.Equal (-0.05f, two.renderPostProcess.targetPlane.transform.position.x, 5);
-		Assert.DoesNotContain (ShipNo (3).shipCamera, Object.FindObjectsOfType<Camera> ());
+		Assert.DoesNotContain (three.shipCamera, Object.FindObjectsOfType<Camera> ());
 		Player.Step ("58");
 		Assert.False (Level.Curr.enabled);
 		Player.Step ("5");

@@ -127,6 +127,17 @@ namespace UnityEngine
 			return new Quaternion (axis.x / length, axis.y / length, axis.z / length, w / length);
 		}
 
+		/// <summary>
+		/// The turn by rhs, then by lhs.
+		/// </summary>
+		public static Quaternion operator * (Quaternion lhs, Quaternion rhs)
+		{
+			return new Quaternion (lhs.w * rhs.x + lhs.x * rhs.w + lhs.y * rhs.z - lhs.z * rhs.y,
+				lhs.w * rhs.y + lhs.y * rhs.w + lhs.z * rhs.x - lhs.x * rhs.z,
+				lhs.w * rhs.z + lhs.z * rhs.w + lhs.x * rhs.y - lhs.y * rhs.x,
+				lhs.w * rhs.w - lhs.x * rhs.x - lhs.y * rhs.y - lhs.z * rhs.z);
+		}
+
 		public static Vector3 operator * (Quaternion rotation, Vector3 point)
 		{
 			Vector3 axis = new Vector3 (rotation.x, rotation.y, rotation.z);
