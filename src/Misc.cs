@@ -10,18 +10,18 @@ public sealed class Misc
 	/// </summary>
 	public static float Vector2FactorX(UnityEngine.Vector2 p0, UnityEngine.Vector2 p1, UnityEngine.Vector2 pos)
 	{
-		float num = p1.x - p0.x;
+		float spanX = p1.x - p0.x;
 		// Equal p0.x and p1.x make this an infinity or NaN; LimitValue clamps infinities, but a
 		// NaN fails both comparisons and is returned as is.
-		float result = (pos.x - p0.x) / num;
+		float result = (pos.x - p0.x) / spanX;
 		return LimitValue(result, 0f, 1f);
 	}
 
 	public static float Interpolate(float v0, float v1, float pos)
 	{
-		float num = v1 - v0;
-		num *= pos;
-		return num + v0;
+		float diff = v1 - v0;
+		diff *= pos;
+		return diff + v0;
 	}
 
 	public static UnityEngine.Vector2 Interpolate(UnityEngine.Vector2 v0, UnityEngine.Vector2 v1, float pos)
@@ -78,16 +78,16 @@ public sealed class Misc
 	/// </summary>
 	public static float PhaseValue(float val, float interval)
 	{
-		float num = val;
-		if (num > interval)
+		float result = val;
+		if (result > interval)
 		{
-			num = val % interval;
+			result = val % interval;
 		}
-		else if (num < 0f)
+		else if (result < 0f)
 		{
-			num = interval + val % interval;
+			result = interval + val % interval;
 		}
-		return num;
+		return result;
 	}
 
 	public static UnityEngine.Color InterpolateColor(float pos, UnityEngine.Color c1, UnityEngine.Color c2)
@@ -113,17 +113,17 @@ public sealed class Misc
 	/// </summary>
 	public static float MapValue(float val, float inMin, float inMax, float outMin, float outMax)
 	{
-		float num = val;
-		if (num < inMin)
+		float clamped = val;
+		if (clamped < inMin)
 		{
-			num = inMin;
+			clamped = inMin;
 		}
-		if (num > inMax)
+		if (clamped > inMax)
 		{
-			num = inMax;
+			clamped = inMax;
 		}
-		float num2 = (num - inMin) / (inMax - inMin);
-		return outMin + (outMax - outMin) * num2;
+		float factor = (clamped - inMin) / (inMax - inMin);
+		return outMin + (outMax - outMin) * factor;
 	}
 
 	/// <summary>
@@ -153,13 +153,13 @@ public sealed class Misc
 	/// <summary>
 	/// BitConverter uses the machine byte order, so both ends must share it.
 	/// </summary>
-	public static byte[] QuaternionToByteArray(UnityEngine.Quaternion vec)
+	public static byte[] QuaternionToByteArray(UnityEngine.Quaternion quat)
 	{
 		System.Collections.Generic.List<byte> list = new System.Collections.Generic.List<byte>();
-		list.AddRange(System.BitConverter.GetBytes(vec.x));
-		list.AddRange(System.BitConverter.GetBytes(vec.y));
-		list.AddRange(System.BitConverter.GetBytes(vec.z));
-		list.AddRange(System.BitConverter.GetBytes(vec.w));
+		list.AddRange(System.BitConverter.GetBytes(quat.x));
+		list.AddRange(System.BitConverter.GetBytes(quat.y));
+		list.AddRange(System.BitConverter.GetBytes(quat.z));
+		list.AddRange(System.BitConverter.GetBytes(quat.w));
 		return list.ToArray();
 	}
 
@@ -178,31 +178,31 @@ public sealed class Misc
 	/// </summary>
 	public static float Vector3Angle(UnityEngine.Vector3 from, UnityEngine.Vector3 to)
 	{
-		float num = UnityEngine.Vector3.Angle(from, to);
-		float num2 = UnityEngine.Vector3.Dot(from, to);
-		if (num2 < 0f)
+		float angle = UnityEngine.Vector3.Angle(from, to);
+		float dot = UnityEngine.Vector3.Dot(from, to);
+		if (dot < 0f)
 		{
-			num = -num;
+			angle = -angle;
 		}
-		return num;
+		return angle;
 	}
 
-	public static string QuaternionToString(UnityEngine.Quaternion vec, int precision)
+	public static string QuaternionToString(UnityEngine.Quaternion quat, int precision)
 	{
 		// The "n" format adds group separators and follows the current culture.
-		string arg = "n" + precision.ToString();
-		return "[" + vec.x.ToString(arg) + ", " + vec.y.ToString(arg) + ", " + vec.z.ToString(arg) + ", " + vec.w.ToString(arg) + "]";
+		string format = "n" + precision.ToString();
+		return "[" + quat.x.ToString(format) + ", " + quat.y.ToString(format) + ", " + quat.z.ToString(format) + ", " + quat.w.ToString(format) + "]";
 	}
 
-	public static string QuaternionToString(UnityEngine.Quaternion vec)
+	public static string QuaternionToString(UnityEngine.Quaternion quat)
 	{
-		return QuaternionToString(vec, 2);
+		return QuaternionToString(quat, 2);
 	}
 
 	public static string Vector3ToString(UnityEngine.Vector3 vec, int precision)
 	{
-		string arg = "n" + precision.ToString();
-		return "[" + vec.x.ToString(arg) + ", " + vec.y.ToString(arg) + ", " + vec.z.ToString(arg) + "]";
+		string format = "n" + precision.ToString();
+		return "[" + vec.x.ToString(format) + ", " + vec.y.ToString(format) + ", " + vec.z.ToString(format) + "]";
 	}
 
 	public static string Vector3ToString(UnityEngine.Vector3 vec)
@@ -212,8 +212,8 @@ public sealed class Misc
 
 	public static string Vector2ToString(UnityEngine.Vector2 vec, int precision)
 	{
-		string arg = "n" + precision.ToString();
-		return "[" + vec.x.ToString(arg) + ", " + vec.y.ToString(arg) + "]";
+		string format = "n" + precision.ToString();
+		return "[" + vec.x.ToString(format) + ", " + vec.y.ToString(format) + "]";
 	}
 
 	public static string Vector2ToString(UnityEngine.Vector2 vec)
@@ -264,24 +264,23 @@ public sealed class Misc
 		{
 			return curVal;
 		}
-		float num = curVal;
-		float num2 = wantedVal - curVal;
-		num += num2 * sens * deltaTime;
-		if (num < min)
+		float result = curVal;
+		float diff = wantedVal - curVal;
+		result += diff * sens * deltaTime;
+		if (result < min)
 		{
-			num = min;
+			result = min;
 		}
-		if (num > max)
+		if (result > max)
 		{
-			num = max;
+			result = max;
 		}
-		return num;
+		return result;
 	}
 
 	public static float ClampValue(float curVal, float wantedVal, float min, float max, float rangeMin, float rangeMax)
 	{
-		float num = curVal;
-		return num;
+		return curVal;
 	}
 
 	public static float LimitValue(float val, float min, float max)
