@@ -87,31 +87,31 @@ public class Ship : MonoBehaviour
 			return;
 		// Axis names follow "G" plus a two-digit pad number: gamepad index 0 reads "G01_M_X" and
 		// the like.
-		string str = "G" + (gamepadIndex + 1).ToString ("00");
-		moveXAmount = Input.GetAxis (str + "_M_X") * -1f;
-		moveYAmount = Input.GetAxis (str + "_M_Y") * -1f;
+		string axisPrefix = "G" + (gamepadIndex + 1).ToString ("00");
+		moveXAmount = Input.GetAxis (axisPrefix + "_M_X") * -1f;
+		moveYAmount = Input.GetAxis (axisPrefix + "_M_Y") * -1f;
 		
-		lookXAmount = Input.GetAxis (str + "_L_X");
-		lookYAmount = Input.GetAxis (str + "_L_Y");
+		lookXAmount = Input.GetAxis (axisPrefix + "_L_X");
+		lookYAmount = Input.GetAxis (axisPrefix + "_L_Y");
 		
 		// One axis drives both: positive values give forward thrust, negative values give reverse.
-		float trVal = Input.GetAxis (str + "_T");
+		float trVal = Input.GetAxis (axisPrefix + "_T");
 		
-		float val01 = 0f;
+		float forwardVal = 0f;
 		if (trVal > 0f) {
-			val01 = trVal;
+			forwardVal = trVal;
 			
 		}
-		float val02 = 0f;
+		float reverseVal = 0f;
 		if (trVal < 0f) {
-			val02 = trVal * -1f;
+			reverseVal = trVal * -1f;
 			
 		}
 		
 		// Each amount eases toward the trigger value within 0..1, then is trimmed by DeadValue at
 		// 0.001.
-		trustAmountNorm = Misc.DeadValue (Misc.TensionValue (trustAmountNorm, val01, 0f, 1f, sensitivityTrust, Time.deltaTime), 0.001f);
-		invTrustAmountNorm = Misc.DeadValue (Misc.TensionValue (invTrustAmountNorm, val02, 0f, 1f, sensitivityInverseTrust, Time.deltaTime), 0.001f);
+		trustAmountNorm = Misc.DeadValue (Misc.TensionValue (trustAmountNorm, forwardVal, 0f, 1f, sensitivityTrust, Time.deltaTime), 0.001f);
+		invTrustAmountNorm = Misc.DeadValue (Misc.TensionValue (invTrustAmountNorm, reverseVal, 0f, 1f, sensitivityInverseTrust, Time.deltaTime), 0.001f);
 		trustAmount = trustAmountNorm * trustMaximum;
 		invTrustAmount = invTrustAmountNorm * inverseTrustMaximum;
 	}
@@ -128,7 +128,6 @@ public class Ship : MonoBehaviour
 		rbPosY = ytr.y + trackYAdjust;
 		
 		Vector3 defaultNormal = track.trackBB.trackNormal;
-		Vector3 baseNormal = transform.up;
 		
 		Vector3 axis = Vector3.Cross (this.transform.up, defaultNormal);
 		// Tilts the body so its up matches the track normal under the start position.
@@ -155,8 +154,7 @@ public class Ship : MonoBehaviour
 	{
 		constantForce = GetComponent<ConstantForce> ();
 		if (isPlayerShip) {
-			float sWidth = (float)Screen.width / (float)Screen.height;
-			shipCamera.aspect = sWidth;
+			shipCamera.aspect = (float)Screen.width / Screen.height;
 		}
 
 	}
@@ -182,7 +180,7 @@ public class Ship : MonoBehaviour
 
 		constantForce.relativeForce = new Vector3 (0f, 0f, trustAmount - invTrustAmount);
 
-		Vector3 track = this.track.trackBB.GetTrackPosition (this.rigidbody.position);
+		Vector3 trackPos = this.track.trackBB.GetTrackPosition (this.rigidbody.position);
 		
 		Vector3 defaultNormal = this.track.trackBB.trackNormal;
 		
@@ -218,7 +216,7 @@ public class Ship : MonoBehaviour
 		
 		// Hover spring: the height error × 100 sets both the force and the vertical velocity. A
 		// 0.5 drop gives 50.
-		rbPosY = track.y + trackYAdjust;
+		rbPosY = trackPos.y + trackYAdjust;
 		float yforce = rbPosY - rigidbody.position.y;
 		yforce *= 100f;
 		if (Mathf.Abs (yforce) > 0.1f) {
