@@ -23,24 +23,24 @@ public class RenderPostProcess : MonoBehaviour
 		int w = (int)(sourceRect.width * Screen.width);
 		int h = (int)(sourceRect.height * Screen.height);
 		
-		float sWidth = (float)Screen.width / (float)Screen.height;
+		float screenAspect = (float)Screen.width / Screen.height;
 		
 		sourceRenderTexture = new RenderTexture (w, h, 24);
 		sourceRenderTexture.Create ();
 		sourceCamera.targetTexture = sourceRenderTexture;
-		sourceCamera.aspect = sourceRect.width / (float)sourceRect.height;
+		sourceCamera.aspect = sourceRect.width / sourceRect.height;
 
 		// Each instance takes its own layer, 20, 21 and so on, so each target camera sees only its
 		// own plane, and the source camera is set to skip it.
 		int layerInd = 20 + layerIndex;
-		sourceCamera.cullingMask &= ~(1 << (layerInd & 31));
+		sourceCamera.cullingMask &= ~(1 << layerInd);
 		targetCamera.cullingMask = 1 << layerInd;
 		
 		targetPlane.gameObject.SetActive (true);
 		targetPlane.layer = layerInd;
 		// Replaces the aspect set above, scaling the rect ratio by the screen ratio.
-		sourceCamera.aspect = sourceRect.width / (float)sourceRect.height * sWidth;
-		targetPlane.transform.localScale = new Vector3 (sourceRect.width * sWidth, sourceRect.height);
+		sourceCamera.aspect = sourceRect.width / sourceRect.height * screenAspect;
+		targetPlane.transform.localScale = new Vector3 (sourceRect.width * screenAspect, sourceRect.height);
 		targetPlane.transform.position = new Vector3 (sourceRect.x * 0.1f, sourceRect.y * 0.1f, 0f);
 		targetPlane.renderer.material.mainTexture = sourceRenderTexture;
 		

@@ -64,11 +64,11 @@ public class RenderPostProcess_Fade : MonoBehaviour
 			return;
 
 		if (fading) {
-			float bTime = Time.time - fadeStartTime;
-			float alphaFadeTime = bTime / fadeTime;
+			float elapsed = Time.time - fadeStartTime;
+			float alphaFadeTime = elapsed / fadeTime;
 			// FadeDone fires once, when elapsed time passes fadeTime; alpha is then clamped to the
 			// target.
-			if (bTime > fadeTime) {
+			if (elapsed > fadeTime) {
 				alphaFadeTime = 1f;
 				fading = false;
 				RaiseFadeDone ();
