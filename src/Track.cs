@@ -201,9 +201,7 @@ internal class TrackBB
 			
 			int vi = 0;
 			// Every level rescans all track vertices, so a build costs about vertices × nodes.
-			foreach (Vector3 v  in track.trMeshVertices) {
-				
-				Vector3 vertice = v;
+			foreach (Vector3 vertice  in track.trMeshVertices) {
 				
 				// Rect.Contains includes the min edge and excludes the max, so a vertex on a
 				// shared edge lands in one sibling only.
@@ -371,11 +369,11 @@ internal class TrackBB
 		Vector3 p0 = pos;
 		// Casts down from y = 100 over 2000 units, so only track surface below 100 is found.
 		p0.y = 100f;
-		Ray ttry = new Ray (p0, new Vector3 (0f, -1f, 0f));
+		Ray ray = new Ray (p0, new Vector3 (0f, -1f, 0f));
 		RaycastHit rh;
 		
 		Vector3 retval = pos;
-		if (Physics.Raycast (ttry, out rh, 2000f, 1 << LayerMask.NameToLayer ("Track"))) {
+		if (Physics.Raycast (ray, out rh, 2000f, 1 << LayerMask.NameToLayer ("Track"))) {
 			trackNormal = rh.normal;
 			trackPos = rh.point;
 			retval = rh.point;
